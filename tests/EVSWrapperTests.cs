@@ -1,0 +1,62 @@
+using System;
+
+using Xunit;
+
+namespace MinoTia.EVS.EVSWrapper.Tests
+{
+    /// <summary>
+    /// The service's job and the parsing rules that its response rests on.
+    /// </summary>
+    public class EVSWrapperTests
+    {
+        private const String Atc = "2.16.840.1.113883.6.73";
+
+        private static String Call(String codesXML)
+        {
+            return new EVSWrapper().RequieredCNASCJAS(codesXML);
+        }
+
+        private static String Entry(String fields)
+        {
+            return "<variable name=\"code\" type=\"object\">" + fields + "</variable>";
+        }
+
+        private static String Field(String name, String value)
+        {
+            return "<variable name=\"" + name + "\" type=\"string\">" + value + "</variable>";
+        }
+
+        private static String Flags(String cnas, String cjas)
+        {
+            return "<variable name=\"requiresCNAS\" type=\"boolean\">" + cnas + "</variable>" +
+                "<variable name=\"requiresCJAS\" type=\"boolean\">" + cjas + "</variable>";
+        }
+
+        private static String List(String entries)
+        {
+            return "<variable name=\"PrescribedMedication\" type=\"list\">" + entries + "</variable>";
+        }
+
+        [Fact]
+        public void FlagsEachCodeByTheValueSetsThatHoldIt()
+        {
+            String inCnasOnly = Field("code", "N05BA01") + Field("codeSystem", Atc);
+            String inNeither = Field("code", "A02BC01") + Field("codeSystem", Atc);
+            String otherCodeSystem = Field("code", "N02AA01") + Field("codeSystem", "1.2.3");
+            String noCodeSystem = Field("code", "N02AA01");
+
+            String response = Call(List(Entry(inCnasOnly) + Entry(inNeither) + Entry(otherCodeSystem) + Entry(noCodeSystem)));
+
+            Assert.Equal(List(Entry(inCnasOnly + Flags("True", "False")) + Entry(inNeither + Flags("False", "False")) +
+                Entry(otherCodeSystem + Flags("False", "False")) + Entry(noCodeSystem)), response);
+        }
+
+        [Fact]
+        public void KeepsEntriesBeforeMalformedXmlAndEscapesMarkup()
+        {
+            String response = Call("<variable type=\"list\">" + Entry(Field("a&amp;b", "x&lt;y&quot;")) + Entry(Field("n", "1")) + "<broken");
+
+            Assert.Equal(List(Entry(Field("a&amp;b", "x&lt;y&quot;")) + Entry(Field("n", "1"))), response);
+        }
+    }
+}
