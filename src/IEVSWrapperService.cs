@@ -13,6 +13,7 @@ namespace MinoTia.EVS.EVSWrapper
     public interface IEVSWrapperService
     {
         [OperationContract]
+        [FaultContract(typeof(UnexpectedError))]
         String RequieredCNASCJAS(String codesXML);
     }
 }

@@ -1,19 +1,44 @@
 using System;
+using System.IO;
+using System.ServiceModel;
 
+using MinoTia.EVS.CTSMAPI;
 using Xunit;
 
 namespace MinoTia.EVS.EVSWrapper.Tests
 {
     /// <summary>
-    /// The service's job and the parsing rules that its response rests on.
+    /// The service's job and the parsing rules that its response rests on, called through a WCF
+    /// client on the service hosted with the program's own configuration.
     /// </summary>
-    public class EVSWrapperTests
+    public class EVSWrapperTests : IDisposable
     {
         private const String Atc = "2.16.840.1.113883.6.73";
 
-        private static String Call(String codesXML)
+        private readonly ServiceHost host = new ServiceHost(typeof(EVSWrapper));
+
+        public EVSWrapperTests()
         {
-            return new EVSWrapper().RequieredCNASCJAS(codesXML);
+            host.Open();
+        }
+
+        public void Dispose()
+        {
+            host.Close();
+        }
+
+        private String Call(String codesXML)
+        {
+            ChannelFactory<IEVSWrapperService> factory = new ChannelFactory<IEVSWrapperService>(
+                new BasicHttpBinding(), host.Description.Endpoints[0].Address);
+            try
+            {
+                return factory.CreateChannel().RequieredCNASCJAS(codesXML);
+            }
+            finally
+            {
+                factory.Abort();
+            }
         }
 
         private static String Entry(String fields)
@@ -57,6 +82,24 @@ namespace MinoTia.EVS.EVSWrapper.Tests
             String response = Call("<variable type=\"list\">" + Entry(Field("a&amp;b", "x&lt;y&quot;")) + Entry(Field("n", "1")) + "<broken");
 
             Assert.Equal(List(Entry(Field("a&amp;b", "x&lt;y&quot;")) + Entry(Field("n", "1"))), response);
+        }
+
+        [Fact]
+        public void FailedLookupReachesTheClientAsFaultWithTheMessage()
+        {
+            String valueSets = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValueSets.xml");
+            File.Move(valueSets, valueSets + ".away");
+            try
+            {
+                FaultException<UnexpectedError> fault = Assert.Throws<FaultException<UnexpectedError>>(
+                    () => Call(List(Entry(Field("code", "N05BA01") + Field("codeSystem", Atc)))));
+
+                Assert.Contains("ValueSets.xml", fault.Detail.Message.V);
+            }
+            finally
+            {
+                File.Move(valueSets + ".away", valueSets);
+            }
         }
     }
 }
