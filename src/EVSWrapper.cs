@@ -66,8 +66,6 @@ namespace MinoTia.EVS.EVSWrapper
             concept.Concept_code = new ST(code);
             concept.CodeSystem_id = codeSystemId;
 
-            versionDate.value = false;
-
 
             BL retorno = new BL();
 
@@ -153,7 +151,7 @@ namespace MinoTia.EVS.EVSWrapper
             String code = null;
             String codeSystem = null;
 
-            List<Dictionary<String, String>> retorno = GenerateVariablesList(xmlRepresentation); ;
+            List<Dictionary<String, String>> retorno = GenerateVariablesList(xmlRepresentation);
 
             foreach (Dictionary<String, String> codeDictionary in retorno)
             {
